@@ -1,0 +1,11 @@
+namespace Quaratia.Core;
+
+/// <summary>
+/// Empty constructor; all behavior comes from the UriParser base.
+/// </summary>
+public class LdapStyleUriParser : UriParser
+{
+    public LdapStyleUriParser()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using System;
+
+namespace Quaratia {
+    public class IgnoredException:Exception {
+        public IgnoredException(Exception e) : base(e.Message, e) { }
+    }
+}
