@@ -222,9 +222,9 @@ namespace Quaratia {
         {
             return (b) ? "T" : "F";
         }
-        public static string ToMBString(this long bytes, bool addMb=true)
+        public static string ToMBString(this long bytes, bool fullString=true)
         {
-            return $"{bytes/ (1024.0 * 1024):0.00}{(addMb?"mb":"")}";
+            return $"{bytes/ (1024.0 * 1024):0.00}{(fullString?"mb":"")}";
         }
 
         public static string ToKBString(this long bytes)

@@ -7,6 +7,8 @@ namespace Quaratia.Core;
 /// </summary>
 internal class DefaultUriParser : UriParser
 {
+    private string scheme_name;
+
     public DefaultUriParser()
     {
     }

@@ -62,7 +62,7 @@ public abstract class JsonWriter
 
     public static JsonWriter Create(TextWriter writer)
     {
-        return new MinifiedJsonWriter(writer);
+        return new StrictJsonWriter(writer);
     }
 
     /// <summary>

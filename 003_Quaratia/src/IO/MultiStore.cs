@@ -3,14 +3,12 @@ using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 
 using Quaratia.Constants;
-using Quaratia.Core.Diagnostics;
 using Quaratia.Core.Utils;
 using Quaratia.Diagnostics;
 using Quaratia.IO.LegacyBitPort;
@@ -91,7 +89,6 @@ namespace Quaratia.IO {
                         if (info.PageRanges != null) {
                             StartPage = info.PageRanges.First().Start;
                             _ParentStore.SeekData(StartPage * PAGE_SIZE, SeekOrigin.Begin);
-                            BeginHeaderWrite();
                         } else {
                             StartPage = parentStore.GetNextFreePage();
                             _ParentStore.SeekData(StartPage * PAGE_SIZE, SeekOrigin.Begin);
@@ -104,6 +101,8 @@ namespace Quaratia.IO {
                         // written after it on the first page.
                         _ParentStore.WriteData(BitConverter.GetBytes(Info.Id), 0, 4);
                         _CurrentAbsolutePosition += 4;
+                        if (info.PageRanges != null)
+                            BeginHeaderWrite();
                     } else {
                         // The stored ranges are reversed before they are loaded, and Close
                         // reverses the used ranges again before saving them, so both sides must
@@ -441,7 +440,7 @@ namespace Quaratia.IO {
                
             }
 
-            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) {
+            public override void WriteJson(Newtonsoft.Json.JsonWriter writer, object value, JsonSerializer serializer) {
                 var range = (Range)value;
                 writer.WriteStartArray();
                 writer.WriteValue(range.Start);
@@ -1012,7 +1011,7 @@ Path: {e.ErrorContext?.Path?.ToString()}
 
             // A group with no items gives DateTime.MinValue, and that result is cached as well.
             var lastWriteTime = DateTime.MinValue;
-            Header.GetGroup(path).RecursiveMap(x => {
+            Header.GetGroup(path, false).RecursiveMap(x => {
                 if (x.LastWriteTime > lastWriteTime)
                     lastWriteTime = x.LastWriteTime;
             });
@@ -1106,7 +1105,7 @@ Path: {e.ErrorContext?.Path?.ToString()}
         }
 
       
-        private static void SaveGroup(Group group, JsonWriter writer, AxAction<MultiStoreItemInfo, JsonWriter> itemWriter, Func<string, bool> initialFilter) {
+        private static void SaveGroup(Group group, Newtonsoft.Json.JsonWriter writer, AxAction<MultiStoreItemInfo, Newtonsoft.Json.JsonWriter> itemWriter, Func<string, bool> initialFilter) {
             using (writer.TrapObject()) {
                 if (group.ChildGroups != null) {
                     // The filter applies only to the top level. Nested groups are passed null so
@@ -1216,7 +1215,7 @@ Path: {e.ErrorContext?.Path?.ToString()}
         class CompactArchiveItemWriter {
             long CurrentOffset;
 
-            public void Writer(MultiStoreItemInfo item, JsonWriter writer) {
+            public void Writer(MultiStoreItemInfo item, Newtonsoft.Json.JsonWriter writer) {
                 //Encoded information also consists of uint crc and uint size
                 writer.WriteValue(CurrentOffset);
                 // Each part takes 8 bytes of crc and size plus its data, and offsets are counted

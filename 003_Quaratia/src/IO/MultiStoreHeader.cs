@@ -3,6 +3,7 @@ using Quaratia.Linq;
 using Quaratia.Core.Utils;
 using Quaratia.Linq.Collections;
 using System.Runtime.Serialization;
+using Range = Quaratia.Core.Utils.Range;
 
 namespace Quaratia.IO
 {

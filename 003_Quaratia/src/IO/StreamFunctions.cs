@@ -4,7 +4,6 @@ namespace Quaratia.IO
     using System.IO;
     using System.IO.Compression;
     using System.Linq;
-    using Quaratia.Core.Diagnostics;
     using ICSharpCode.SharpZipLib.GZip;
 
 

@@ -16,7 +16,7 @@ namespace Quaratia.IO {
         public override void WriteKey(string key, bool skipEscape=false)
         {
             var state = PeekState();
-            Debug.Assert((state == StateFlags.WritingPropertyValue) || (state == StateFlags.WritingObject));
+            Debug.Assert(state.IsWritingObject() && !state.IsExpectingValue());
             Punctuate();
             WriteString(key, skipEscape);
             Writer.Write(':');
@@ -94,7 +94,7 @@ namespace Quaratia.IO {
             var state=PeekState();
             // A value directly after a key in an object takes no comma, because the key already
             // placed it.
-            if ((state & StateFlags.IsValueExpected) != 0 && (state & StateFlags.WritingObject) != 0)
+            if ((state & StateFlags.ExpectingValue) != 0 && (state & StateFlags.WritingObject) != 0)
                 return;
 
             if (!state.IsWritingFirst())

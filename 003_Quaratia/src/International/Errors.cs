@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
-using Quaratia.Abstract;
 using Quaratia.Constants;
 using Quaratia.Linq;
 

@@ -37,7 +37,7 @@ namespace Quaratia.International
         /// This is true only if the language file does not turn updates off and the current culture
         /// also allows updating.
         /// </summary>
-        public static bool CheckForUpdates { get { return _CheckForUpdates && Quaratia.Constants.Localizations.LegacyCanUpdateCurrentCulture; } }
+        public static bool CheckForUpdates { get { return _CheckForUpdates && Quaratia.International.Localizations.LegacyCanUpdateCurrentCulture; } }
 
         //translations
         private static Dictionary<string, string> _Strings = new Dictionary<string, string>();
@@ -283,6 +283,14 @@ namespace Quaratia.International
             string trans;
             // When there is no translation, the English key is returned unchanged.
             return _Strings.TryGetValue(english, out trans) ? trans : english;
+        }
+
+        /// <summary>
+        /// The translated version of this English text.
+        /// </summary>
+        public static string GetLocal(this string english)
+        {
+            return GetString(english);
         }
 
         public static AxKeys GetKeyData(AxKeys keyData)
