@@ -1,5 +1,6 @@
 using System.Text;
 using Quaratia.IO;
+using Quaratia.StringFunctionsParser;
 
 // Writes two parts to a MultiStore in a temp file, reopens the file and prints them.
 string path = Path.Combine(Path.GetTempPath(), $"example-{Guid.NewGuid():N}.store");
@@ -27,4 +28,18 @@ try
 finally
 {
     File.Delete(path);
+}
+
+// Turns the [[expression]] markers of a template into script text, with a scope of three variables.
+string template = "Hello [[name]], you have [[count + 1]] messages ([[price.toFixed(2)]] each); [[missing]] stays.";
+Console.WriteLine(Evaluator.generate(template, new ExampleScope("name", "count", "price")));
+
+class ExampleScope(params string[] names) : IScope
+{
+    public IVariable GetVarByName(string name) => Array.IndexOf(names, name) >= 0 ? new ExampleVariable() : null;
+}
+
+class ExampleVariable : IVariable
+{
+    public bool HasError() => false;
 }

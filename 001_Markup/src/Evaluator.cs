@@ -48,19 +48,19 @@ public static partial class Evaluator{
             var numToken = intUnpack.Item;
             // Integer literals are widened to double and tagged INT, so the literal value is a
             // double while the tag keeps the integer kind.
-            return new LiteralSTO(Quaratia.StringFunctionsParser.Type.INT, (double)numToken);
+            return new LiteralSTO(Quaratia.StringFunctionsParser.Type.Int, (double)numToken);
         }
         else if(expr.IsFloat)
         {
             var floatUnpack = (Tokens.expr.Float) expr;
             var numToken = floatUnpack.Item;
-            return new LiteralSTO(Quaratia.StringFunctionsParser.Type.FLOAT, numToken);
+            return new LiteralSTO(Quaratia.StringFunctionsParser.Type.Float, numToken);
         }
         else if (expr.IsBoolean)
         {
             var boolUnpack = (Tokens.expr.Boolean) expr;
             var boolToken = boolUnpack.Item;
-            return new LiteralSTO(Quaratia.StringFunctionsParser.Type.BOOLEAN, boolToken);
+            return new LiteralSTO(Quaratia.StringFunctionsParser.Type.Boolean, boolToken);
         }
         else if (expr.IsString)
         {
@@ -206,6 +206,14 @@ public static partial class Evaluator{
         {
             throw new ArgumentOutOfRangeException("expr");
         }
+    }
+
+    /// <summary>
+    /// Evaluates each expression of the list in order.
+    /// </summary>
+    public static FSharpList<STO> evalExprList(FSharpList<Tokens.expr> exprList)
+    {
+        return ListModule.Map(FuncConvert.FromFunc<Tokens.expr, STO>(evalExpr), exprList);
     }
 
     /// <summary>

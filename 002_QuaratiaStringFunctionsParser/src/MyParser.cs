@@ -178,7 +178,7 @@ namespace Quaratia.StringFunctionsParser
             {
                 // The cast holds because every ITEM_PROPS entry has a case in AccessProp.
                 var func = (FuncSTO)SymbolTable.AccessProp(propID);
-                return new PropCallSTO("prop", func.Type, "", _SymbolTable.Access(itemBase), func);
+                return new PropCallSTO("prop", func.Type, prefix + func.Name, _SymbolTable.Access(itemBase), func);
             }
 
             var varSTO = _SymbolTable.Access(id);
@@ -192,6 +192,8 @@ namespace Quaratia.StringFunctionsParser
 
         public static STO Paren(STO expr)
         {
+            if (expr is ErrorSTO) return expr;
+
             return new ParenSTO(expr);
         }
 
@@ -225,7 +227,7 @@ namespace Quaratia.StringFunctionsParser
             // return only FuncSTO or ErrorSTO.
             var prop = (FuncSTO)propSTO;
             callee.DesiredType = prop.RequiredType;
-            return new PropCallSTO("prop", prop.Type, "", callee, prop);
+            return new PropCallSTO("prop", prop.Type, callee + "." + prop.Name, callee, prop);
         }
 
         /// <summary>
@@ -241,7 +243,7 @@ namespace Quaratia.StringFunctionsParser
 
             var func = (FuncSTO)funcSTO;
             callee.DesiredType = func.RequiredType;
-            return new FCallSTO("func", func.Type, "", callee, func, list);
+            return new FCallSTO("func", func.Type, callee + "." + func.Name + "(" + string.Join(", ", list) + ")", callee, func, list);
         }
 
         public static STO BinaryOperation(STO left, STO right, BinaryOperator op)
@@ -249,14 +251,14 @@ namespace Quaratia.StringFunctionsParser
             if (left is ErrorSTO) return left;
             if (right is ErrorSTO) return right;
 
-            return new BinaryOperationSTO(op.ToString(), "", op, left, right);
+            return new BinaryOperationSTO(op.ToString(), left + " " + op.ToString() + " " + right, op, left, right);
         }
 
         public static STO UnaryOperation(STO input, UnaryOperator op)
         {
             if(input is ErrorSTO) return input;
 
-            return new UnaryOperationSTO(op.ToString(), "", op, input);
+            return new UnaryOperationSTO(op.ToString(), op.ToString() + input, op, input);
         }
     }
 }

@@ -109,7 +109,7 @@ namespace Quaratia.StringFunctionsParser
         /// The inner text is taken at construction. A DesiredType set on expr afterwards does not
         /// change this node's Value.
         /// </summary>
-        public ParenSTO(STO expr) : this("paren", expr.Type, expr.ToString())
+        public ParenSTO(STO expr) : this("paren", expr.Type, "(" + expr + ")")
         {
             InnerSTO = expr;
         }

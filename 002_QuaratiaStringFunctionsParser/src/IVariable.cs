@@ -1,0 +1,7 @@
+namespace Quaratia.StringFunctionsParser
+{
+    public interface IVariable
+    {
+        bool HasError();
+    }
+}
