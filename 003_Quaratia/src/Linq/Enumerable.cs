@@ -151,6 +151,7 @@ namespace Quaratia.Linq {
                 foreach(IEnumerable<T> other in others) {
                     if(other.Contains(item)) {
                         yield return item;
+                        break;
                     }
                 }
             }
