@@ -19,7 +19,7 @@ namespace Quaratia.IO
 		public List<MultiStoreItemInfo> GetItems(bool recurse = false)
 		{
 			if (!recurse)
-				return Items.Values.ToList();
+				return Items?.Values.ToList() ?? new List<MultiStoreItemInfo>();
 
 			var result = new List<MultiStoreItemInfo>();
 			RecursiveMap(x => result.Add(x));

@@ -859,7 +859,7 @@ Path: {e.ErrorContext?.Path?.ToString()}
 
         public bool ContainsGroup(MultiStoreKey groupPath) {
             using (GetDataLock())
-                return Header.ContainsGroup(groupPath);
+                return Header.GetGroup(groupPath.Path, false) != null;
         }
 
         public Stream GetPart(MultiStoreKey key) {
@@ -986,7 +986,8 @@ Path: {e.ErrorContext?.Path?.ToString()}
 
             for (int i = 0; i < pathCount; i++) {
                 var p = string.Join("/", path.Take(i + 1));
-                LastWriteCache[p] = timestamp;
+                if (!LastWriteCache.TryGetValue(p, out var cached) || cached < timestamp)
+                    LastWriteCache[p] = timestamp;
             }
         }
 

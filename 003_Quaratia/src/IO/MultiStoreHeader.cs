@@ -169,7 +169,7 @@ namespace Quaratia.IO
 				groups.Add(current);
 			}
 			var currentName = path.Last();
-			var item = current.Items.ValueOrDefault(currentName);
+			var item = current.Items?.ValueOrDefault(currentName);
 			// If the item exists in items, we're done.
 			if (item != null)
 			{

@@ -37,13 +37,11 @@ namespace Quaratia.IO {
 
         public override void WriteValue(string val, bool skipEscape = false)
         {
-            Punctuate();
-            // Punctuate already ran, and WriteNull punctuates again. In an array or object the
-            // state is no longer first, so a comma may be written twice.
             if (val == null) {
                 WriteNull();
                 return;
             }
+            Punctuate();
             WriteString(val, skipEscape);
             SetNotExpectingValue();
         }
