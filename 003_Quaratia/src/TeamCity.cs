@@ -219,7 +219,6 @@ namespace Quaratia
 
         public static void TestFailed(string testName, string message, Exception e) 
         {
-            ClearCurrentTest(testName);
             ConsoleOut("testFailed name='{0}' message='{1}' details='{2}'", testName, TcString(message), TcString(e.GetFullExceptionString()));
         }
         

@@ -43,4 +43,20 @@ public class AxKeysTests
         Assert.Equal(AxKeys.LeftCtrl, AxKeysFunctions.FromVirtualKey(162));
         Assert.Equal(AxKeys.D0, AxKeysFunctions.FromVirtualKey('0'));
     }
+
+    [Fact]
+    public void ModifiersAreSetAndClearedAndKeysClassified()
+    {
+        var save = AxKeys.Control | AxKeys.S;
+
+        Assert.Equal("Control - S", save.Name());
+        Assert.Equal(AxKeys.ControlShift | AxKeys.S, save.SetModifier(AxKeys.Shift));
+        Assert.Equal(AxKeys.S, save.SetModifier(AxKeys.Control, false));
+        Assert.True((AxKeys.Control | AxKeys.LeftShift).OnlyModifiers());
+        Assert.False(save.OnlyModifiers());
+        Assert.True(AxKeys.Left.IsArrowKey());
+        Assert.False((AxKeys.Shift | AxKeys.Left).IsArrowKey());
+        Assert.True(AxKeys.F5.IsBetween(AxKeys.F1, AxKeys.F12));
+        Assert.False(AxKeys.A.IsBetween(AxKeys.F1, AxKeys.F12));
+    }
 }

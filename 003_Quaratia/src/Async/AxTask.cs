@@ -8,7 +8,7 @@ namespace Quaratia.Async
         {
             // Observing the fault through an OnlyOnFaulted continuation keeps the exception from
             // being reported as unobserved. A successful task schedules nothing.
-            task.ContinueWith(t => { }, TaskContinuationOptions.OnlyOnFaulted);
+            task.ContinueWith(t => { _ = t.Exception; }, TaskContinuationOptions.OnlyOnFaulted);
         }
     }
 }

@@ -479,7 +479,7 @@ public static class IanDebug
     private static string? GetValidPath(string name, bool forFile)
     {
         string? path;
-        if (forFile)
+        if (forFile && _TeamFolder != null)
         {
             // A team project lives in a folder named after itself without its last extension. For
             // example, "Site.x" resolves to Team/Site/Site.x.

@@ -113,7 +113,8 @@ namespace Quaratia.Event
 
 			public bool Equals(Delegate other)
 			{
-				return Target == other.Target && Method == other.Method;
+				// A static handler's entry holds the sentinel where the delegate has no target.
+				return Target == (other.Target ?? STATIC_TARGET) && Method == other.Method;
 			}
 		}
 	}

@@ -109,6 +109,10 @@ namespace Quaratia.International
                 {
                     _Strings = new Dictionary<string, string>();
                 }
+                if (_ShortcutMappings == null)
+                {
+                    _ShortcutMappings = new Dictionary<AxKeys, AxKeys>();
+                }
             }
         }
 
@@ -142,6 +146,8 @@ namespace Quaratia.International
                             ParseHeaderLine(line);
                             ParseTranslationLine(line, dict);
                         }
+                        // The line that ended the info section counts too.
+                        i++;
                     }
 
                     // The file had only a header section, or was empty.

@@ -44,10 +44,11 @@ namespace Quaratia.International
 
 			try
 			{
-				while (!reader.EndOfStream)
+				while (!reader.EndOfStream || key != AxKeys.None)
 				{
-					// Read is safe to call here because EndOfStream was checked just before.
-					var ch = (char)reader.Read();
+					// At the end of the stream a pending line is closed as if by '\n', so a last
+					// line without a newline still counts.
+					var ch = reader.EndOfStream ? '\n' : (char)reader.Read();
 
 					switch (ch)
 					{
@@ -121,10 +122,8 @@ namespace Quaratia.International
 						case '#':
 							int next;
 							while ((next = reader.Read()) != '\n' && next != -1) { }
-							// The comment consumed its own newline, so the line count goes up here
-							// rather than in the '\n' case.
-							++lineCounter;
-							break;
+							// The comment consumed its own newline, so the line ends here.
+							goto case '\n';
 						case '\t':
 						case '\r':
 						case ' ':
@@ -138,11 +137,11 @@ namespace Quaratia.International
 								{
 									if (!readMenuKeys)
 									{
-										key |= (AxKeys)c;
+										key |= AxKeysFunctions.FromVirtualKey(c);
 									}
 									else
 									{
-										menuKey |= (AxKeys)c;
+										menuKey |= AxKeysFunctions.FromVirtualKey(c);
 									}
 								}
 								else
