@@ -4,9 +4,9 @@ namespace Tests.Diagnostics;
 
 /// <summary>
 /// Test classes that change or read process-wide statics (translations, debug flags, console
-/// output) share this collection, so they never run at the same time.
+/// output) share this collection, which runs alone, so no other test sees their changes.
 /// </summary>
-[CollectionDefinition(StaticState.COLLECTION)]
+[CollectionDefinition(StaticState.COLLECTION, DisableParallelization = true)]
 public class StaticStateCollection
 {
 }
@@ -36,22 +36,4 @@ internal sealed class StaticState : IDisposable
             field.SetValue(null, value);
         Console.SetOut(_Out);
     }
-}
-
-/// <summary>
-/// A fresh folder under the temp path, deleted with its contents on dispose.
-/// </summary>
-internal sealed class TempFolder : IDisposable
-{
-    public readonly string Path = Directory.CreateTempSubdirectory("quaratia-tests").FullName;
-
-    public string Write(string name, string text)
-    {
-        var file = System.IO.Path.Combine(Path, name);
-        Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
-        File.WriteAllText(file, text);
-        return file;
-    }
-
-    public void Dispose() => Directory.Delete(Path, true);
 }

@@ -5,7 +5,9 @@ namespace Tests.IO;
 /// </summary>
 public abstract class TempFolderTest : IDisposable
 {
-    protected string Folder { get; } = Directory.CreateTempSubdirectory().FullName;
+    private readonly TempFolder _Temp = new();
 
-    public virtual void Dispose() => Directory.Delete(Folder, true);
+    protected string Folder => _Temp.Path;
+
+    public virtual void Dispose() => _Temp.Dispose();
 }
