@@ -1,37 +1,28 @@
-using System.Reflection;
 using Quaratia.Constants;
 using Quaratia.IO;
 using Quaratia.Linq;
+using Tests.Diagnostics;
 
 namespace Tests.IO;
 
 /// <summary>
-/// Logging keeps its paths in static state, so these tests run apart from all others.
+/// Logging keeps its paths in static state, so these tests run in the collection that runs alone.
 /// </summary>
-[CollectionDefinition("Logging", DisableParallelization = true)]
-public class LoggingCollection
-{
-}
-
-[Collection("Logging")]
+[Collection(StaticState.COLLECTION)]
 public class LoggingTests : TempFolderTest
 {
-    private readonly List<(FieldInfo Field, object Value)> _Saved = new();
+    private readonly StaticState _Statics = new(typeof(Logging));
     private readonly List<string> _Autosaves = Logging.LastAutosaves.ToList();
 
     public LoggingTests()
     {
-        foreach (var field in typeof(Logging).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            if (!field.IsInitOnly && !field.IsLiteral)
-                _Saved.Add((field, field.GetValue(null)));
         Logging.AppTemporaryPath = Folder;
         Logging.BackupPath = Folder;
     }
 
     public override void Dispose()
     {
-        foreach (var (field, value) in _Saved)
-            field.SetValue(null, value);
+        _Statics.Dispose();
         Logging.LastAutosaves.Clear();
         foreach (string autosave in _Autosaves.ReverseEnumerable())
             Logging.LastAutosaves.Add(autosave);
