@@ -238,6 +238,8 @@ namespace Quaratia.StringFunctionsParser
         {
             if (callee is ErrorSTO) return callee;
             if (funcSTO is ErrorSTO) return funcSTO;
+            var argError = list.FirstOrDefault(arg => arg is ErrorSTO);
+            if (argError != null) return argError;
 
             if (callee.Value == null) return new ErrorSTO(callee.Name, Type.Error, "Null Reference Exception");
 

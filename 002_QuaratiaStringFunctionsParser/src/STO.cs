@@ -52,7 +52,8 @@ namespace Quaratia.StringFunctionsParser
         {
             // Invariant culture keeps "1.5" from being written as "1,5" under other locales.
             if (value is double) return ((double) value).ToString(System.Globalization.CultureInfo.InvariantCulture);
-            if (value is bool) return ((bool) value).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            if (value is bool) return (bool) value ? "true" : "false";
+            if (value is string) return System.Web.HttpUtility.JavaScriptStringEncode((string) value, true);
             return value.ToString();
         }
 

@@ -5,7 +5,7 @@ using System.IO;
 namespace Quaratia {
     public static class VersionExtensions {
         public static AxVersion ToAxVersion(this Version version) {
-            return new AxVersion(version.Major, version.Minor, version.Build, version.Revision);
+            return new AxVersion(version.Major, Math.Max(version.Minor, 0), Math.Max(version.Build, 0), Math.Max(version.Revision, 0));
         }
     }
 

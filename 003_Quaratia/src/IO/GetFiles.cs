@@ -437,6 +437,7 @@ public static class GetFiles
     public static void CopyDirectory(string src, string dest, Predicate<FileSystemInfo> skip = null)
     {
         var dir = new DirectoryInfo(src);
+        Directory.CreateDirectory(dest);
 
         foreach (var info in dir.GetFileSystemInfos())
         {

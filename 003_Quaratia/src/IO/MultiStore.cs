@@ -795,7 +795,7 @@ Path: {e.ErrorContext?.Path?.ToString()}
         }
 
         public Stream GetPart(string name) {
-            return GetPart(MultiStoreKey.FromString(name));
+            return GetPart(MultiStoreKey.FromString(name, Separator));
         }
 
         public Stream GetPart(params string[] paths) {
@@ -940,7 +940,7 @@ Path: {e.ErrorContext?.Path?.ToString()}
         }
 
         public bool ContainsPart(string name, bool checkBundles = false) {
-            return ContainsPart(MultiStoreKey.FromString(name), checkBundles);
+            return ContainsPart(MultiStoreKey.FromString(name, Separator), checkBundles);
         }
 
         public bool ContainsPart(MultiStoreKey key, bool checkBundles = false) {
@@ -1012,7 +1012,7 @@ Path: {e.ErrorContext?.Path?.ToString()}
 
             // A group with no items gives DateTime.MinValue, and that result is cached as well.
             var lastWriteTime = DateTime.MinValue;
-            Header.GetGroup(path, false).RecursiveMap(x => {
+            Header.GetGroup(path, false)?.RecursiveMap(x => {
                 if (x.LastWriteTime > lastWriteTime)
                     lastWriteTime = x.LastWriteTime;
             });

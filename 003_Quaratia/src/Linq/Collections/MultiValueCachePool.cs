@@ -8,7 +8,7 @@ namespace Quaratia.Linq.Collections;
 /// Least-recently-used cache that may hold several values per key; Count counts values, not keys,
 /// and when it passes size the oldest value is released.
 /// </summary>
-public class MultiValueCachePool<TKey, TValue>(int size, AxAction<TKey, TValue> itemReleaseAction = null, bool autoDispose = false)
+public class MultiValueCachePool<TKey, TValue>(int size, AxAction<TKey, TValue> itemReleaseAction = null, bool autoDispose = false) : ICachePool
 {
     public event EventHandler<ObjectCachePoolItemEventArgs<TKey, TValue>> ItemReleased;
 

@@ -30,9 +30,19 @@ public class TwoWayDictionary<TKey, TValue> : IDictionary<TKey, TValue>
         get => _Forward[key];
         set
         {
-            if (_Forward.TryGetValue(key, out TValue old))
+            bool replacing = _Forward.TryGetValue(key, out TValue old);
+            if (replacing)
                 _Reverse.Remove(old);
-            _Reverse.Add(value, key);
+            try
+            {
+                _Reverse.Add(value, key);
+            }
+            catch
+            {
+                if (replacing)
+                    _Reverse.Add(old, key);
+                throw;
+            }
             _Forward[key] = value;
         }
     }
