@@ -83,12 +83,11 @@ public class CollectionTests
         Assert.Equal(3, pool.GetValue("a", v => v > 0));
         Assert.Equal(0, pool.GetValue("a", v => v == 1));
 
-        var registered = new Pool();
         var stream = new MemoryStream();
-        CacheUtils.RegisterAutoCleanCachePool(registered);
+        CacheUtils.RegisterAutoCleanCachePool(pool);
         CacheUtils.RegisterAutoDisposeObjects(stream);
         CacheUtils.AutoDispose();
-        Assert.Equal(0, registered.Count);
+        Assert.Equal(0, pool.Count);
         Assert.False(stream.CanRead);
     }
 
@@ -147,11 +146,5 @@ public class CollectionTests
         items.Dispose();
         Assert.False(first.CanRead);
         Assert.True(second.CanRead);
-    }
-
-    private class Pool : ICachePool
-    {
-        public int Count { get; private set; } = 5;
-        public void Clear() => Count = 0;
     }
 }

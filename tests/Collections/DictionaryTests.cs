@@ -39,12 +39,13 @@ public class DictionaryTests
     [Fact]
     public void TwoWayDictionaryRefusesAValueTwiceAndStaysUnchanged()
     {
-        var map = new TwoWayDictionary<string, int> { { "one", 1 } };
+        var map = new TwoWayDictionary<string, int> { { "one", 1 }, { "two", 2 } };
 
         Assert.Throws<ArgumentException>(() => map.Add("uno", 1));
         Assert.Throws<ArgumentException>(() => map.Add("one", 11));
+        Assert.Throws<ArgumentException>(() => map["one"] = 2);
 
-        Assert.Single(map);
+        Assert.Equal(2, map.Count);
         Assert.Equal("one", map.GetKeyFromValue(1));
         Assert.False(map.ContainsValue(11));
     }

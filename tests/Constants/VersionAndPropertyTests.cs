@@ -20,6 +20,7 @@ public class VersionAndPropertyTests
         Assert.Equal(new AxVersion(8, 0, 5), version.ToFileVersion());
         Assert.Equal(new AxVersion(9, 0, 1), new AxVersion(9, 0, 1, 7).ToFileVersion());
         Assert.Equal(new AxVersion(11, 0, 0, 4137), AxConstants.ASSEMBLY_VERSION);
+        Assert.Equal("3.1.0.0", new Version(3, 1).ToAxVersion().ToString());
     }
 
     [Fact]

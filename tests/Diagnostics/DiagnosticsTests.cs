@@ -8,13 +8,6 @@ namespace Tests.Diagnostics;
 [Collection(StaticState.COLLECTION)]
 public class DiagnosticsTests
 {
-    /// <summary>
-    /// A caller's cache: List has the Clear and Count a pool needs.
-    /// </summary>
-    private sealed class Pool : List<int>, ICachePool
-    {
-    }
-
     [Fact]
     public void TeamCityPrintsServiceMessagesOnlyWhenTurnedOn()
     {
@@ -100,11 +93,13 @@ public class DiagnosticsTests
     [Fact]
     public void CachePoolsClearAndHelpersReport()
     {
-        var pool = new Pool { 1, 2 };
+        var pool = new MultiValueCachePool<string, int>(4);
+        pool.SetValue("a", 1);
+        pool.SetValue("a", 2);
         CoreDebug.RegisterCachePool(pool);
 
         Assert.Equal(2, CoreDebug.ClearCachePools());
-        Assert.Empty(pool);
+        Assert.Equal(0, pool.Count);
         using (Timing.Time("work"))
         {
         }

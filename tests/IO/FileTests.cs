@@ -32,7 +32,8 @@ public class FileTests : TempFolderTest
         Assert.Equivalent(new[] { Path.Combine(src, "a.rp"), Path.Combine(src, "sub", "b.RP") }, GetFiles.GetFilesFromDir(src, ".rp", true).ToList(), strict: true);
         Assert.Equivalent(new[] { Path.Combine(src, "a.rp"), Path.Combine(src, "d.rplib") }, GetFiles.PrototypesFromFolder(src).ToList(), strict: true);
 
-        Directory.CreateDirectory(dest);
+        GetFiles.CopyDirectory(Path.Combine(src, "sub"), Path.Combine(Folder, "new"));
+        Assert.True(File.Exists(Path.Combine(Folder, "new", "b.RP")));
         GetFiles.CopyDirectory(src, dest, info => info.Name == "c.txt");
         Assert.Equal(Path.Combine("sub", "b.RP"), File.ReadAllText(Path.Combine(dest, "sub", "b.RP")));
         Assert.False(File.Exists(Path.Combine(dest, "c.txt")));

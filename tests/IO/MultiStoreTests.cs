@@ -38,6 +38,9 @@ public class MultiStoreTests : TempFolderTest
         Assert.False(read.ContainsPart("a"));
         Assert.True(read.ContainsGroup(new[] { "a" }));
         Assert.False(read.ContainsGroup(new[] { "zz" }));
+        read.Separator = '\\';
+        Assert.True(read.ContainsPart("a\\b"));
+        Assert.Equal(Text("hello"), ReadAll(read.GetPart("a\\b")));
     }
 
     [Fact]

@@ -69,6 +69,7 @@ public class PackageTests
         Assert.Equal(new[] { "file.version" }, read.GetVersionParts());
         Assert.Equal(y2020, read.GetLastWrite(new[] { "a", "y" }));
         Assert.Equal(y2021, read.GetLastGroupWrite(new[] { "a" }));
+        Assert.Equal(DateTime.MinValue, read.GetLastGroupWrite(new[] { "nope" }));
 
         var copied = Write(target => read.CopyPart(new[] { "a", "x" }, target, new[] { "c" }));
         using var copy = new MultiStore(copied, AccessMode.Read);

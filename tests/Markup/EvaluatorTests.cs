@@ -49,6 +49,9 @@ public class EvaluatorTests
         Assert.Equal("' + ((a + b) * 2) + '", Evaluator.generate("[[(a + b) * 2]]", SCOPE));
         Assert.Equal("' + (GetNum(x).toFixed(2)) + '", Evaluator.generate("[[x.toFixed(2)]]", SCOPE));
         Assert.Equal("' + (item.index) + '", Evaluator.generate("[[item.index]]", SCOPE));
+        Assert.Equal("' + (s == \"yes\") + '", Evaluator.generate("[[s == 'yes']]", SCOPE));
+        Assert.Equal("' + (s.replace(\"a\\n\", \"b\")) + '", Evaluator.generate(@"[[s.replace(""a\n"", ""b"")]]", SCOPE));
+        Assert.Equal("' + (a == true) + '", Evaluator.generate("[[a == TRUE]]", SCOPE));
     }
 
     [Fact]
@@ -58,6 +61,7 @@ public class EvaluatorTests
         Assert.Equal("[[(undefinedVar)]]", Evaluator.generate("[[(undefinedVar)]]", SCOPE));
         Assert.Equal("x [[(undefinedVar) + 1]]", Evaluator.generate("x [[(undefinedVar) + 1]]", SCOPE));
         Assert.Equal("[[a +]]", Evaluator.generate("[[a +]]", SCOPE));
+        Assert.Equal("[[s.substring(ghost)]]", Evaluator.generate("[[s.substring(ghost)]]", SCOPE));
     }
 
     [Fact]
@@ -70,6 +74,7 @@ public class EvaluatorTests
         Assert.Equal(Quaratia.StringFunctionsParser.Type.Int, Assert.IsType<PropCallSTO>(Eval("item.index")).Type);
         Assert.Equal(Quaratia.StringFunctionsParser.Type.Float, Assert.IsType<LiteralSTO>(Eval("1.5")).Type);
         Assert.IsType<ErrorSTO>(Eval("a +"));
+        Assert.Equal("ghost", Assert.IsType<ErrorSTO>(Eval("s.substring(ghost)")).Name);
     }
 
     [Fact]
