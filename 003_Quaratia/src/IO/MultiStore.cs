@@ -859,7 +859,7 @@ Path: {e.ErrorContext?.Path?.ToString()}
 
         public bool ContainsGroup(MultiStoreKey groupPath) {
             using (GetDataLock())
-                return Header.GetGroup(groupPath.Path, false) != null;
+                return Header.ContainsGroup(groupPath);
         }
 
         public Stream GetPart(MultiStoreKey key) {

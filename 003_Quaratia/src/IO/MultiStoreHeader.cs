@@ -134,7 +134,7 @@ namespace Quaratia.IO
 
 		public bool ContainsGroup(MultiStoreKey key)
 		{
-			return GetGroup(key, false) != null;
+			return GetGroup(key.Path, false) != null;
 		}
 
 		public void DeleteItem(MultiStoreItemInfo item)
