@@ -132,7 +132,7 @@ namespace Quaratia
         public virtual void Insert(int index, T item)
         {
             _InnerList.Insert(index, item);
-            _InnerDict[item] = index;
+            UpdateCachedIndexes(index);
             OnInsertComplete(index, item);
         }
 
@@ -141,6 +141,8 @@ namespace Quaratia
             var old = this[index];
             _InnerList.RemoveAt(index);
             _InnerDict.Remove(old);
+            // A remaining copy of the value is cached again by a pass from the start.
+            UpdateCachedIndexes(_InnerList.Contains(old) ? 0 : index);
             OnRemoveComplete(index, old);
         }
 
@@ -169,6 +171,7 @@ namespace Quaratia
             var item = _InnerList[index];
             _InnerList.RemoveAt(index);
             _InnerList.Insert(target.Trap(0, Count), item);
+            UpdateCachedIndexes(Math.Min(index, target).Trap(0, Count));
         }
 
         public void SetListOrder(IEnumerable<T> list)
@@ -186,6 +189,18 @@ namespace Quaratia
         public void Sort(IComparer<T> comparer)
         {
             _InnerList.Sort(comparer);
+            UpdateCachedIndexes(0);
+        }
+
+        /// <summary>
+        /// Caches the index of each item from start on; a value held twice keeps its last index.
+        /// </summary>
+        private void UpdateCachedIndexes(int start)
+        {
+            for (var i = start; i < _InnerList.Count; i++)
+            {
+                _InnerDict[_InnerList[i]] = i;
+            }
         }
 
         public IEnumerator<T> GetEnumerator()

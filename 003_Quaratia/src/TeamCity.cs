@@ -280,17 +280,17 @@ namespace Quaratia
 
         public static void BuildProblem(string description)
         {
-            ConsoleOutNoTimestamp("buildProblem description='{0}'", description);
+            ConsoleOutNoTimestamp("buildProblem description='{0}'", TcString(description));
         }
 
         public static void BlockOpened(string blockName) 
         {
-            ConsoleOutNoTimestamp("blockOpened name='{0}'", blockName);
+            ConsoleOutNoTimestamp("blockOpened name='{0}'", TcString(blockName));
         }
 
         public static void BlockEnded(string blockName)
         {
-            ConsoleOutNoTimestamp("blockClosed name='{0}'", blockName);
+            ConsoleOutNoTimestamp("blockClosed name='{0}'", TcString(blockName));
         }
 
         public static void Block(string blockName, Action action)
@@ -317,16 +317,16 @@ namespace Quaratia
             {
                 if (_CurrentTest != null)
                 {
-                    Message("Lingering Test " + _CurrentTest);
+                    Message("Lingering Test {0}", _CurrentTest);
                     if (ex != null)
                         TestFailed(_CurrentTest, ex.Message, ex);
                     else
                         TestFailed(_CurrentTest, "Bad Test State: Unknown exception.", new Exception("Bad Test State: Unknown exception."));
                 }
                 else if (ex != null)
-                    MessageWarning(ex.GetFullExceptionString()); //can't have a test failed if there's no current test, so Message it
+                    MessageWarning("{0}", ex.GetFullExceptionString()); //can't have a test failed if there's no current test, so Message it
                 else if (errorMessage != null)
-                    MessageWarning(errorMessage);
+                    MessageWarning("{0}", errorMessage);
 
                 if (TEST_SUITES.Any())
                 {

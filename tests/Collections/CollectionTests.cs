@@ -146,5 +146,19 @@ public class CollectionTests
         items.Dispose();
         Assert.False(first.CanRead);
         Assert.True(second.CanRead);
+
+        // The cached index follows every change of order.
+        var names = new CollectionWithEvents<string>(new[] { "b", "c" });
+        names.Insert(0, "a");
+        Assert.Equal(2, names.IndexOfCached("c"));
+        names.SendToIndex(2, 0);
+        Assert.Equal(2, names.IndexOfCached("b"));
+        names.Sort(Comparer<string>.Default);
+        Assert.Equal(0, names.IndexOfCached("a"));
+        names.Add("a");
+        names.RemoveAt(3);
+        Assert.True(names.Contains("a"));
+        Assert.True(names.Remove("a"));
+        Assert.Equal(1, names.IndexOfCached("c"));
     }
 }

@@ -23,7 +23,7 @@ public class DiagnosticsTests
         IanDebug.SetupRunDebug(folder.Path);
         TeamCity.Message("built {0}", "a|b");
         TeamCity.BuildStatitics("size", "12");
-        TeamCity.Block("compile", () => { });
+        TeamCity.Block("compile 'all'", () => { });
         TeamCity.TestSuite("suite", () =>
         {
             TeamCity.Test("passes", () => { });
@@ -33,8 +33,8 @@ public class DiagnosticsTests
         var lines = output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
         Assert.Matches(@"^##teamcity\[message text='built a\|\|b' errorDetails='' status='NORMAL' timestamp='.+'\]$", lines[0]);
         Assert.Equal("##teamcity[buildStatisticValue key='size' value='12']", lines[1]);
-        Assert.Equal("##teamcity[blockOpened name='compile']", lines[2]);
-        Assert.Equal("##teamcity[blockClosed name='compile']", lines[3]);
+        Assert.Equal("##teamcity[blockOpened name='compile |'all|'']", lines[2]);
+        Assert.Equal("##teamcity[blockClosed name='compile |'all|'']", lines[3]);
         Assert.Equal(new[] { "testSuiteStarted name='suite'", "testStarted name='passes'", "testFinished name='passes'", "testStarted name='fails'",
                 "testFailed name='fails' message='boom'", "testFinished name='fails'", "testSuiteFinished name='suite'" },
             Array.ConvertAll(lines[4..], line => Regex.Match(line, @"^##teamcity\[(\w+ name='\w+'( message='\w+')?)").Groups[1].Value));

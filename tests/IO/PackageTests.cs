@@ -50,6 +50,9 @@ public class PackageTests
         Assert.Equivalent(new[] { Pkg + "/package", Pkg + "/thumbnail", Pkg + "/pages/p1", "other/x" }, parts.Keys, strict: true);
         Assert.Equal(Text("pkg"), parts[Pkg + "/package"]);
         Assert.Equal(Bytes(5000), parts[Pkg + "/pages/p1"]);
+
+        var broken = WriteParts((Pkg + "/bundle", Text("junk")));
+        Assert.Throws<Exception>(() => Write(target => MultiStore.LoadFromBundledStore(broken, target, isLibFile: false)));
     }
 
     [Fact]

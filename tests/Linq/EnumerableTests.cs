@@ -15,7 +15,7 @@ public class EnumerableTests
         Assert.Equal("[apple, pear]", WORDS.OrderByDescending(w => w.Length).ThenByDescending(w => w).Take(2).ListString());
         Assert.Equal("[4:3, 3:1, 5:1]", WORDS.GroupBy(w => w.Length).Select(g => g.Key + ":" + g.Count()).ListString());
         Assert.Equal("[fig3, apple5]", WORDS.Join(new[] { 3, 5, 6 }, w => w.Length, n => n, (w, n) => w + n).ListString());
-        Assert.Equal("[3 fig, 5 apple]", new[] { 3, 5, 6 }.GroupJoin(WORDS, n => n, w => w.Length, (n, ws) => n + " " + ws.ListString().Trim('[', ']')).ListString());
+        Assert.Equal("[3 fig, 5 apple, 6 ]", new[] { 3, 5, 6 }.GroupJoin(WORDS, n => n, w => w.Length, (n, ws) => n + " " + ws.ListString().Trim('[', ']')).ListString());
         Assert.Equal("pear", WORDS.First());
         Assert.Equal("date", WORDS.Last(w => w.Length == 4));
         Assert.Equal("[fig, apple]", WORDS.Skip().Take(2).ListString());
@@ -27,6 +27,8 @@ public class EnumerableTests
         Assert.Equal("[1, 2, 3]", new[] { 1, 2, 1, 3 }.Distinct().ListString());
         Assert.Equal("[1, 2, 2, 3]", new[] { 1, 2 }.Union(new[] { 2, 3 }).ListString());
         Assert.Equal("[1, 2]", new[] { 1, 2, 3 }.In(new[] { 1 }, new[] { 1, 2 }).ListString());
+        Assert.True(new[] { 1, 1, 2 }.IsEquivalentTo(new[] { 2, 1, 1 }));
+        Assert.False(new[] { 1, 1, 2 }.IsEquivalentTo(new[] { 1, 2, 2 }));
 
         var pairs = new[] { new AxPair<string, int>("a", 1), new AxPair<string, int>("b", 2) };
         Assert.Equal("[a, b]", pairs.SelectFirst().ListString());
@@ -43,6 +45,15 @@ public class EnumerableTests
         Assert.Equal(2, groups[0].Count());
         Assert.Equal("[x, y]", groups.Skip().Select(g => g.Key).ListString());
         Assert.Equal(2, groups[1].Count());
+    }
+
+    [Fact]
+    public void JoinsMatchNoNullKeys()
+    {
+        var outer = new[] { null, "fig" };
+        var inner = new[] { "fig", null };
+        Assert.Equal("[figfig]", outer.Join(inner, s => s, s => s, (o, i) => o + i).ListString());
+        Assert.Equal("[0, 1]", outer.GroupJoin(inner, s => s, s => s, (o, group) => group.Count()).ListString());
     }
 
     [Fact]

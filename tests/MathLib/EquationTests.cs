@@ -15,6 +15,7 @@ public class EquationTests
         var p = Poly(2, -3, 1);
         Assert.Equal(2, p.EvaluateAt(3));
         Assert.Equal(new[] { -3.0, 2 }, p.Derivative().CoEfficients);
+        Assert.Empty(Poly(7).Derivative().Derivative().CoEfficients);
         Assert.Equal(new[] { 2.0, -1, -2, 1 }, p.Multiply(Poly(1, 1)).CoEfficients);
         Assert.Equal(new[] { 3.0, -4, 1 }, p.Plus(1).Minus(Poly(0, 1)).CoEfficients);
 
@@ -47,6 +48,10 @@ public class EquationTests
         var none = new Quadratic(Poly(1, 0, 1));
         none.Solve();
         Assert.Empty(none.SolutionList);
+
+        var constant = new Quadratic(Poly(5, 0, 0));
+        constant.Solve();
+        Assert.Empty(constant.SolutionList);
     }
 
     [Fact]
@@ -78,6 +83,15 @@ public class EquationTests
         irrational.SetBounds(0, 3);
         irrational.SolveNewton();
         Assert.Equal(Math.Sqrt(2), Assert.Single(irrational.SolutionList), 6);
+    }
+
+    [Fact]
+    public void NDegreeSearchesBelowAFlatFirstRoot()
+    {
+        var belowTriple = new NDegree(Poly(-0.84, 1).Multiply(Poly(-1, 3, -3, 1)));
+        belowTriple.SetBounds(0, 2);
+        belowTriple.SolveNewton();
+        Assert.Contains(0.84, belowTriple.SolutionList.Select(x => Math.Round(x, 6)));
     }
 
     [Fact]

@@ -30,6 +30,9 @@ public class NumberTests
         Assert.Equal(new[] { 0, 2, 0, 0, 1.0 }, compound[1]);
         Assert.Equal(new[] { 2, 0, 0, 0, 0.1 }, compound[0]);
         Assert.Equal(16, new Vector4(1, 2, 3, 4) * (2 * new Vector4(1, 1, 1, 0.5)));
+        var moved = Vector4.Multiply(scaleAndShift, new Vector4(1, 1, 1, 1));
+        Assert.Equal(2.1, moved.CoOrd1, 9);
+        Assert.Equal(1, moved.CoOrd4);
     }
 
     [Fact]
@@ -70,6 +73,7 @@ public class NumberTests
         Assert.Equal(new Range(4, 3), range + 2);
         Assert.True(new Range(0, 10).Intersects((8, 5)));
         Assert.False(new Range(0, 10).Intersects((10, 5)));
+        Assert.True(new Range(4, 2).Intersects((0, 10)));
 
         var heap = new PageHeap();
         heap.Add(5);
@@ -90,7 +94,10 @@ public class NumberTests
         Assert.Equal(new Range[] { (20, 2), (10, 1), (5, 4), (3, 1), (1, 1) }, heap.RangesArray);
 
         heap.Add((5, 1));
+        heap.Add((20, 1));
+        heap.Add((1, 1));
         Assert.Throws<ArgumentOutOfRangeException>(() => heap.Add((5, 9)));
+        Assert.Throws<ArgumentOutOfRangeException>(() => heap.Add((20, 3)));
         Assert.Equal(5, heap.Count());
     }
 }

@@ -1202,7 +1202,8 @@ Path: {e.ErrorContext?.Path?.ToString()}
                         using Stream part = source.GetPart(item.Key);
                         // The bundle's parent path becomes the prefix, so the unpacked parts land
                         // where the package group was.
-                        LoadArchive(part, target, isLibFile, out _, item.Key.Path.Take(item.Key.Path.Length - 1).ToList());
+                        if (!LoadArchive(part, target, isLibFile, out var errorMessage, item.Key.Path.Take(item.Key.Path.Length - 1).ToList()))
+                            throw new Exception(errorMessage);
                     } else {
                         source.CopyPart(item.Key, target, item.Key);
                     }

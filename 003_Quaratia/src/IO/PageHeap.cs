@@ -94,6 +94,15 @@ namespace Quaratia.IO
                     return;
                 }
 
+                // The search below never compares r with the first or last entry, so a Start equal
+                // to one of theirs is handled here as at a pivot.
+                var edge = r.Start == _Ranges[0].Start ? _Ranges[0] : _Ranges[_Ranges.Count - 1];
+                if (r.Start == edge.Start) {
+                    if (r.Length > edge.Length)
+                        throw new ArgumentOutOfRangeException(string.Format("Could not add range [{0}: {1}]", r.Start, r.Length));
+                    return;
+                }
+
                 if (_Ranges.Count == 1) {
                     Range combined;
                     if (CanBeCombined(_Ranges[0], r, out combined)) {

@@ -710,11 +710,13 @@ namespace Quaratia.Linq {
                 return false;
             }
 
-            //Count up how many items in list2 are contained in list 1.
-            int intersect = firstList.Intersect(secondList).Count();
-
-            //If all of the items in both lists are in these subsets, then they are the same
-            return intersect == firstListCount;
+            //Take each item of list 1 out of list 2 once, so repeated items must be repeated as often in both.
+            foreach(T item in firstList) {
+                if(!secondList.Remove(item)) {
+                    return false;
+                }
+            }
+            return true;
         }
 
 

@@ -41,6 +41,9 @@ internal class JoinEnumerable<TOuter, TInner, TKey, TResult>(
         foreach (TInner innerItem in _Inner)
         {
             TKey innerItemKey = _InnerKeySelector(innerItem);
+            // A null key matches nothing, so its item is left out of the lookup.
+            if (innerItemKey == null)
+                continue;
             if (!innerKeyToListDict.TryGetValue(innerItemKey, out List<TInner> innerList))
                 innerKeyToListDict[innerItemKey] = innerList = [];
             innerList.Add(innerItem);
@@ -54,7 +57,7 @@ internal class JoinEnumerable<TOuter, TInner, TKey, TResult>(
                 TKey outerItemKey = _OuterKeySelector(outerItem);
 
                 // Outer items with no matching inner key yield nothing, as in an inner join.
-                if (innerKeyToListDict.TryGetValue(outerItemKey, out List<TInner> innerList))
+                if (outerItemKey != null && innerKeyToListDict.TryGetValue(outerItemKey, out List<TInner> innerList))
                 {
                     foreach (TInner innerItem in innerList)
                         yield return _ResultJoinSelector(outerItem, innerItem);
@@ -68,10 +71,11 @@ internal class JoinEnumerable<TOuter, TInner, TKey, TResult>(
                 // Only concerned about Reference type and Value type here
                 TKey outerItemKey = _OuterKeySelector(item);
 
-                // Outer items with no match are skipped here too, rather than passed an empty
-                // list.
-                if (innerKeyToListDict.TryGetValue(outerItemKey, out List<TInner> innerList))
-                    yield return _ResultGroupJoinSelector(item, innerList);
+                // Outer items with no match are passed an empty list.
+                List<TInner> innerList = null;
+                if (outerItemKey != null)
+                    innerKeyToListDict.TryGetValue(outerItemKey, out innerList);
+                yield return _ResultGroupJoinSelector(item, innerList ?? []);
             }
         }
     }

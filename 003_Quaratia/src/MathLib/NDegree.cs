@@ -158,8 +158,8 @@ public class NDegree : Solver
                 var upper = soln.Lower;
                 var bob = derivative > 0.0;
                 // At a flat root the slope gives no side, so the sign of f at the interval edge is
-                // used instead.
-                if (derivative.DeltaEquals(0.0)) bob = _Evaluate(upper) > 0.0;
+                // used instead; bob means f is negative there, as just below a rising root.
+                if (derivative.DeltaEquals(0.0)) bob = _Evaluate(upper) < 0.0;
 
                 if (bob == _Evaluate(lowerParam) > 0.0) FindSomeMoreSolutions(lowerParam, upper);
             }
@@ -428,7 +428,7 @@ public class NDegree : Solver
 
                     // Newton starts from the end whose sign differs from the trial point's,
                     // keeping the iteration inside a sign change.
-                    if (tEval >= 0 ^ f >= 0)
+                    if (tEval >= 0 ^ vLo >= 0)
                         pow = Newton(lpow, tParam, vLo, tEval);
                     else
                         pow = Newton(upow, tParam, vUp, tEval);

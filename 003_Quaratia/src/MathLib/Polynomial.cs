@@ -34,8 +34,9 @@ namespace Quaratia.MathLib
 
         public Polynomial Derivative()
         {
-            // A constant has Degree 0, so its derivative has no coefficients and Degree -1.
-            var newCoeff = new double[Degree];
+            // A constant has Degree 0, so its derivative has no coefficients and Degree -1, as has
+            // the derivative of that.
+            var newCoeff = new double[Math.Max(Degree, 0)];
             for (int i = Degree; i >= 1; i--)
             {
                 newCoeff[i - 1] = CoEfficients[i] * i;

@@ -17,11 +17,11 @@ public class Quadratic : Solver
     public void Solve()
     {
         if (Solved) return;
-        // Degenerate linear case. If both a and b are zero, the discriminant path below runs with
-        // a zero divisor.
-        if (_a.DeltaEqualsZero() && !_b.DeltaEqualsZero())
+        // Degenerate linear case; with b zero as well the polynomial is a constant and has no
+        // root to add.
+        if (_a.DeltaEqualsZero())
         {
-            AddSolution(-_c/_b);
+            if (!_b.DeltaEqualsZero()) AddSolution(-_c/_b);
             Solved = true;
             return;
         }

@@ -46,8 +46,8 @@ public struct Vector4
     }
 
     /// <summary>
-    /// Adds matrix row 3 as the offset, not column 4, so this layout differs from
-    /// ColorMatrixCompound.
+    /// Applies a 4x5 colour matrix, in the layout of ColorMatrixCompound: column 5 is added as the
+    /// offset.
     /// </summary>
     public static Vector4 Multiply(double[][] matrix, Vector4 vector)
     {
@@ -57,8 +57,8 @@ public struct Vector4
         var third = new Vector4(matrix[2]);
         var fourth = new Vector4(matrix[3]);
 
-        return new Vector4(top*vector + matrix[3][0], second*vector + matrix[3][1],
-            third*vector + matrix[3][2], fourth*vector + matrix[3][3]);
+        return new Vector4(top*vector + matrix[0][4], second*vector + matrix[1][4],
+            third*vector + matrix[2][4], fourth*vector + matrix[3][4]);
     }
 
     /// <summary>

@@ -20,10 +20,10 @@ namespace Quaratia.Core.Utils {
         }
 
         /// <summary>
-        /// True when r begins in [Start, End) or ends in (Start, End]. (0,10) with (8,5) is true;
-        /// (0,10) with (10,5) is false, since touching ranges do not overlap.
+        /// True when r begins in [Start, End), ends in (Start, End] or encloses this range. (0,10)
+        /// with (8,5) is true; (0,10) with (10,5) is false, since touching ranges do not overlap.
         /// </summary>
-        public bool Intersects(Range r) => (r.Start >= Start && r.Start < End) || (r.End > Start && r.End <= End);
+        public bool Intersects(Range r) => (r.Start >= Start && r.Start < End) || (r.End > Start && r.End <= End) || (r.Start < Start && r.End > End);
 
         #region Equality
 
