@@ -107,8 +107,11 @@ namespace Quaratia.Event
 			public void Invoke(object sender, T args)
 			{
 				// The sentinel is mapped back to null because static methods must be invoked
-				// without an instance.
-				Method.Invoke(Target == STATIC_TARGET ? null : Target, new[] { sender, args as object });
+				// without an instance. Target is read once; one collected since the caller's check
+				// is skipped.
+				var target = Target;
+				if (target != null)
+					Method.Invoke(target == STATIC_TARGET ? null : target, new[] { sender, args as object });
 			}
 
 			public bool Equals(Delegate other)

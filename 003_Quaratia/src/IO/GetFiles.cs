@@ -57,11 +57,7 @@ public static class GetFiles
     private static readonly Regex GIF_REGEX = new Regex(".*\\.gif$", RegexOptions.IgnoreCase);
     private static readonly Regex JPG_REGEX = new Regex(".*\\.jpg$", RegexOptions.IgnoreCase);
     private static readonly Regex JPEG_REGEX = new Regex(".*\\.jpeg$", RegexOptions.IgnoreCase);
-    /// <summary>
-    /// This pattern has no end anchor, so it matches ".bmp" anywhere in the name, not only as the
-    /// extension.
-    /// </summary>
-    private static readonly Regex BMP_REGEX = new Regex(".*\\.bmp", RegexOptions.IgnoreCase);
+    private static readonly Regex BMP_REGEX = new Regex(".*\\.bmp$", RegexOptions.IgnoreCase);
     private static readonly Regex SVG_REGEX = new Regex(".*\\.svg$", RegexOptions.IgnoreCase);
 
     #region Valid File Stuff
@@ -420,7 +416,7 @@ public static class GetFiles
                     // Get info about the file, turn off the Read-Only Flag and delete
                     var fileAtrributes = File.GetAttributes(file);
 
-                    if ((fileAtrributes | FileAttributes.ReadOnly) > 0)
+                    if ((fileAtrributes & FileAttributes.ReadOnly) > 0)
                     {
                         File.SetAttributes(file, FileAttributes.Normal);
                     }

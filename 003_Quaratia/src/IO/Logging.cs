@@ -69,17 +69,25 @@ namespace Quaratia.IO {
       LogEntry(entry, LogType.error);
       // Session entries are kept in memory with appending forced true, so they never carry the
       // version header.
-      _SessionErrorLog.AppendLine(GetFullEntry(entry, LogType.error, appending: true));
+      LOG_ENTRY_LOCK.EnterWriteLock();
+      try {
+        _SessionErrorLog.AppendLine(GetFullEntry(entry, LogType.error, appending: true));
+      } finally {
+        LOG_ENTRY_LOCK.ExitWriteLock();
+      }
     }
 
     public static void AddPersistentEntry(string entry) {
       try {
         LogEntry(entry, LogType.error);
         var full_entry = GetFullEntry(entry, LogType.error, appending: true);
-        // The persistent log is opened without LOG_ENTRY_LOCK, so concurrent calls are not
-        // serialised against each other.
-        using var sw = new StreamWriter(_PersistentLogPath, true);
-        sw.Write(full_entry);
+        LOG_ENTRY_LOCK.EnterWriteLock();
+        try {
+          using var sw = new StreamWriter(_PersistentLogPath, true);
+          sw.Write(full_entry);
+        } finally {
+          LOG_ENTRY_LOCK.ExitWriteLock();
+        }
       } catch(Exception) { }
     }
 
@@ -211,7 +219,7 @@ namespace Quaratia.IO {
           // Session data is listed after persistent data; an empty session log adds nothing.
           session_string = _SessionErrorLog.Any() ? $"\n\n>>>>>>>>> SESSION LOG DATA >>>>>>>>>>\n{_SessionErrorLog}" : "";
           if(!File.Exists(_PersistentLogPath)) return session_string;
-          var reader = File.OpenText(_PersistentLogPath);
+          using var reader = File.OpenText(_PersistentLogPath);
           String toRet = reader.ReadToEnd();
           reader.Close();
           return (toRet.Any() ? "\n\n>>>>>> PERSISTENT EXCEPTION DATA >>>>>\n" + toRet : "") + session_string;
@@ -305,7 +313,7 @@ namespace Quaratia.IO {
     }
 
     public static string GetStackTraceString(StackTrace trace, string from = null) {
-      // from.Any() runs on a string, so leaving from as null throws before any frame is written.
+      // from.Any() is the string helper, so a null or empty from gives the plain heading.
       var toRet = new StringBuilder(from.Any() ? "----------" + from + " : Starting stack trace----------" : "----------Starting stack trace----------");
       toRet.AppendLine();
       int count = 0;

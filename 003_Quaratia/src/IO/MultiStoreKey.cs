@@ -45,7 +45,7 @@ namespace Quaratia.IO
             // Lets a key be compared directly against a raw string[] path.
             if (other is string[])
                 return Equals(new MultiStoreKey((string[])other));
-            return other != null && Equals((MultiStoreKey)other);
+            return other is MultiStoreKey key && Equals(key);
 		}
 
 		public bool Equals(MultiStoreKey other)

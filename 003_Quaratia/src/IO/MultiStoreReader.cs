@@ -37,9 +37,8 @@ namespace Quaratia.IO
         }
 
         /// <summary>
-        /// On entry the reader sits on the property name. Unknown names return without consuming
-        /// anything, so a following object or array value would be read as property names by the
-        /// caller's loop.
+        /// On entry the reader sits on the property name. The values of unknown names are read and
+        /// dropped.
         /// </summary>
         public static void LoadHeaderProperty(JsonReader reader, MultiStoreHeader header, string prop) {
             switch (prop) {
@@ -58,6 +57,7 @@ namespace Quaratia.IO
                 DiscardNextValue(reader);
                 return;
             default:
+                DiscardNextValue(reader);
                 return;
             }
         }

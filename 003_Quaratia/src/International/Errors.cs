@@ -18,7 +18,7 @@ namespace Quaratia.International
         public static readonly string MASTER_CIRCULAR_REFERENCE_TITLE = Local.GetString("Component in itself");
         public static readonly string SNAPSHOT_CIRCULAR_REFERENCE_TITLE = Local.GetString("Snapshot of itself");
         public static readonly string REPEATER_CIRCULAR_REFERENCE = Local.GetString("Repeater in a repeater");
-        public static readonly string NO_PROJECT_NAME = Local.GetString("Please provide a local directory for your team project.");
+        public static readonly string NO_PROJECT_NAME = Local.GetString("Please provide a name for your team project.");
         public static readonly string INVALID_PROJECT_NAME = Local.GetString("Not a valid project name.");
         public static readonly string NEED_LOCAL_DIR = Local.GetString("Please provide a local directory for your team project.");
         public static readonly string PATH_TOO_LONG = Local.GetString("The local directory's path is too long. Please choose a shorter path or project name.");

@@ -131,7 +131,7 @@ namespace Quaratia.International
                 {
                     FileInfo info = new FileInfo(fileName);
 
-                    StreamReader reader = info.OpenText();
+                    using StreamReader reader = info.OpenText();
                     var line = reader.ReadLine();
 
                     //parse headers
@@ -252,10 +252,8 @@ namespace Quaratia.International
 
         private static string Unescape(this string item)
         {
-            // "\\" is replaced first. Because the calls run in sequence, some backslash sequences,
-            // such as an escaped backslash followed by "n", are still decoded again by the later
-            // calls.
-            return item.Replace("\\\\", "\\").Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\n", "\n").Replace("\\r", "\r").Replace("\\t", "\t");
+            // One pass, so an escaped backslash followed by "n" stays a backslash and an "n".
+            return Regex.Replace(item, @"\\([\\'""nrt])", m => m.Groups[1].Value switch { "n" => "\n", "r" => "\r", "t" => "\t", var c => c });
         }
 
         public static void ClearTranslations()

@@ -38,10 +38,10 @@ namespace Quaratia.International
         #region Client Download Link
 
         /// <summary>
-        /// BETA_LINK is used here as a format string, so any options text is placed wherever its
-        /// translation has a {0}; with no {0} the options are dropped.
+        /// The options text is appended straight after BETA_LINK, as CLIENT_DOWNLOAD_LINK does after
+        /// its path.
         /// </summary>
-        public static string CLIENT_DOWNLOAD_BETA_LINK(string options) => Local.GetString(BETA_LINK, options);
+        public static string CLIENT_DOWNLOAD_BETA_LINK(string options) => BETA_LINK + options;
 
         /// <summary>
         /// The options text is appended straight after the path, so callers pass any query string

@@ -125,8 +125,8 @@ public class MultiValueCachePool<TKey, TValue>(int size, AxAction<TKey, TValue> 
                 OnItemReleased(new ObjectCachePoolItemEventArgs<TKey, TValue>(item1, item2));
             _LinkedList.Clear();
             _KeyToNodeValuePair.Clear();
+            Count = 0;
         }
-        Count = 0;
     }
 
     public TValue GetValue(TKey key, Predicate<TValue> valQuery)
