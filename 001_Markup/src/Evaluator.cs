@@ -224,7 +224,7 @@ public static partial class Evaluator{
     {
         var newList = evalExprList(exprList);
         var myNewList = new List<Quaratia.StringFunctionsParser.STO>();
-        ListModule.Iterate(FuncConvert.ToFSharpFunc<Quaratia.StringFunctionsParser.STO>(arg00 => myNewList.Add(arg00)), newList);
+        ListModule.Iterate(FuncConvert.ToFSharpFunc<Quaratia.StringFunctionsParser.STO>(sto => myNewList.Add(sto)), newList);
         return myNewList;
     }
 
@@ -289,10 +289,10 @@ public static partial class Evaluator{
     public static string generate(string str, IScope scope)
     {
         MyParser.AddScope(scope);
-        var resService = EXPR_REGEX.Replace(str, m => generateMatch(m));
+        var generated = EXPR_REGEX.Replace(str, m => generateMatch(m));
         MyParser.CloseScope();
 
-        return resService;
+        return generated;
     }
     
     /// <summary>
@@ -305,7 +305,7 @@ public static partial class Evaluator{
         
         MyParser.ClearRefactorerInstances();
         var evalString = m.Groups[1].ToString();
-        var sto = eval(evalString);
+        eval(evalString);
         // The brackets are added back so the output stays in the form the pattern can match again.
         return "[[" + MyParser.Refactor(evalString) + "]]";
     }
@@ -318,9 +318,9 @@ public static partial class Evaluator{
     {
         MyParser.SetRefactorer(refactorer);
         MyParser.AddScope(scope);
-        var resService = EXPR_REGEX.Replace(str, m => refactorMatch(m));
+        var refactored = EXPR_REGEX.Replace(str, m => refactorMatch(m));
         MyParser.CloseScope();
         MyParser.SetRefactorer(null);
-        return resService;
+        return refactored;
     }
 }
