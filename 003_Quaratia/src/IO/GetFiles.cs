@@ -241,8 +241,7 @@ public static class GetFiles
     {
         if (!Directory.Exists(folder))
         {
-            IEnumerable<string> list = new List<string>();
-            return list;
+            return new List<string>();
         }
 
         // Not recursive: only files directly in the folder are checked.

@@ -335,18 +335,18 @@ public abstract class JsonWriter
         }
     }
 
-    protected void WriteString(string key, bool skipEscape)
+    protected void WriteString(string text, bool skipEscape)
     {
         Writer.Write('\"');
         if (skipEscape)
         {
             // The caller must make sure the text has no characters that need escaping, or the
             // output will not be valid JSON.
-            Writer.Write(key);
+            Writer.Write(text);
         }
         else
         {
-            WriteEscapedString(key);
+            WriteEscapedString(text);
         }
 
         Writer.Write('\"');

@@ -100,7 +100,7 @@ namespace Quaratia.IO {
                         // Every page starts with the 4-byte part id, and the header block is
                         // written after it on the first page.
                         _ParentStore.WriteData(BitConverter.GetBytes(Info.Id), 0, 4);
-                        _CurrentAbsolutePosition += 4;
+                        _CurrentAbsolutePosition += PAGE_PREAMBLE_SIZE;
                         if (info.PageRanges != null)
                             BeginHeaderWrite();
                     } else {
@@ -312,7 +312,7 @@ namespace Quaratia.IO {
             public override void Write(byte[] buffer, int offset, int count) {
                 using (_ParentStore.GetDataLock())
                 {
-                    if (IanDebug.CheckCompressedPartstreams &&_IsGzipped && _CurrentAbsolutePosition == 4) {
+                    if (IanDebug.CheckCompressedPartstreams &&_IsGzipped && _CurrentAbsolutePosition == PAGE_PREAMBLE_SIZE) {
                         if (!(buffer[offset] == 0x1f && buffer[offset + 1] == 0x8b))
                             throw new Exception("Attempting to write non-gzipped data to the beginning of a gzipped part stream");
                     }
@@ -354,7 +354,7 @@ namespace Quaratia.IO {
                     _CurrentPage = nextPage;
                     SeekToAbsoluteLocation();
                     _ParentStore.WriteData(BitConverter.GetBytes(Info.Id), 0, 4);
-                    _CurrentAbsolutePosition += 4;
+                    _CurrentAbsolutePosition += PAGE_PREAMBLE_SIZE;
                 }
             }
 
@@ -368,7 +368,7 @@ namespace Quaratia.IO {
                     // The second epilogue word is always written as zero.
                     _ParentStore.WriteData(BitConverter.GetBytes(0), 0, 4);
 
-                    _CurrentAbsolutePosition += 8;
+                    _CurrentAbsolutePosition += PAGE_EPILOGUE_SIZE;
                 }
 
             }
@@ -467,8 +467,8 @@ namespace Quaratia.IO {
         readonly PageHeap _SavedHeaderRanges = new ();
 
         public MultiStore(Stream s, AccessMode mode, bool teamProject = false) {
-            if (s is FileStream fs1)
-                _DebugFile = fs1.Name;
+            if (s is FileStream fileStream)
+                _DebugFile = fileStream.Name;
 
             Mode = mode;
             _Data = s;
@@ -535,7 +535,7 @@ namespace Quaratia.IO {
         public static MultiStoreItemInfo HEADER_LOAD_INFO { 
             get => new() {
                 Id = HEADER_START_PAGE,
-                PageRanges = new[] { new Range(0, 1) },
+                PageRanges = new[] { new Range(HEADER_START_PAGE, 1) },
                 Key = new MultiStoreKey(MultiStoreHeader.HEADER_PATH) 
             };
         }
@@ -554,12 +554,12 @@ namespace Quaratia.IO {
                 using (PartStream ps = new(this, HEADER_LOAD_INFO, AccessMode.Read))
                 using (var compStream = LZ4Legacy.Decode(ps))
                 using (var sr = new StreamReader(compStream))
-                using (JsonTextReader jsonSerializer = new(sr))
+                using (JsonTextReader jsonReader = new(sr))
                 {
                     // Older files may not have the version block. If its magic bytes do not match,
                     // reading starts again from the beginning of the payload.
                     CheckAndDiscardHeaderVersion(ps);
-                    Header = MultiStoreReader.LoadHeader(jsonSerializer);
+                    Header = MultiStoreReader.LoadHeader(jsonReader);
 
                     // The pages the current header occupies are remembered so the next SaveHeader
                     // can free them for reuse.
@@ -664,7 +664,7 @@ Path: {e.ErrorContext?.Path?.ToString()}
 
         private void FreeHeaderRanges(IEnumerable<Range> rangesToFree) {
             foreach (var rng in rangesToFree)
-                if (rng.Start == 0) {
+                if (rng.Start == HEADER_START_PAGE) {
                     if (rng.Length != 1)
                         Header.Heap.Add(new Range(rng.Start + 1, rng.Length - 1));
                 } else {
@@ -1038,15 +1038,15 @@ Path: {e.ErrorContext?.Path?.ToString()}
         }
 
         public static void LoadFromBundledStore(Stream source, MultiStore target, bool isLibFile) {
-            using var _ms = new MultiStore(source, AccessMode.Read, true);
-            LoadAndUnbundle(_ms.Header.Root, _ms, target, isLibFile);
+            using var bundledStore = new MultiStore(source, AccessMode.Read, true);
+            LoadAndUnbundle(bundledStore.Header.Root, bundledStore, target, isLibFile);
         }
 
-        static void LoadGroupToStore(Stream source, long headerOffset, CompactArchive.CompactGroup group, MultiStore store, List<string> currentPath, bool isLibFile) {
+        static void LoadGroupToStore(Stream source, long recordsStart, CompactArchive.CompactGroup group, MultiStore store, List<string> currentPath, bool isLibFile) {
             if (group.children != null) {
                 foreach (var child in group.children) {
                     currentPath.Push(child.Key);
-                    LoadGroupToStore(source, headerOffset, child.Value, store, currentPath, isLibFile);
+                    LoadGroupToStore(source, recordsStart, child.Value, store, currentPath, isLibFile);
                     currentPath.Pop();
                 }
             }
@@ -1061,7 +1061,7 @@ Path: {e.ErrorContext?.Path?.ToString()}
                     path[currentPath.Count] = part.Key;
                     // Each part record starts with a 4-byte crc and a 4-byte size, and only the
                     // size is used.
-                    source.Seek(part.Value + headerOffset, SeekOrigin.Begin);
+                    source.Seek(part.Value + recordsStart, SeekOrigin.Begin);
                     byte[] headerBytes = new byte[8];
                     source.Read(headerBytes, 0, headerBytes.Length);
                     uint size = BitConverter.ToUInt32(headerBytes, 4);

@@ -195,7 +195,7 @@ namespace Quaratia.IO
 			foreach (var item in partPath)
 			{
 				newPath.Add(item);
-				if (Guid.TryParse(item, out var foo))
+				if (Guid.TryParse(item, out _))
 				{
 						newPath.Add("bundle");
 						return newPath.ToArray();
@@ -218,11 +218,11 @@ namespace Quaratia.IO
 				throw new Exception("This is not a path to a package bundle item");
 			// Finds the segment by its "N" form, so a path whose GUID is written with dashes gives
 			// -1 here and the whole path is kept.
-			var helper = partPath.IndexOf(pkgId.ToString("N")) + 1;
-			var newPath = new string[partPath.Length - helper];
+			var partStart = partPath.IndexOf(pkgId.ToString("N")) + 1;
+			var newPath = new string[partPath.Length - partStart];
 			// Copies everything after the package GUID. For example ["P","{g}","a","b"] gives
 			// ["a","b"].
-			new List<string>(partPath).GetRange(helper, partPath.Length - helper).CopyTo(newPath);
+			new List<string>(partPath).GetRange(partStart, partPath.Length - partStart).CopyTo(newPath);
 			return newPath;
 		}
 

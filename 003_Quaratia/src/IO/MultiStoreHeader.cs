@@ -221,12 +221,12 @@ namespace Quaratia.IO
 
 				var group = GetGroup(key, true);
 				var name = key.Path.Last();
-				MultiStoreItemInfo clear = null;
+				MultiStoreItemInfo existing = null;
 				if (group.Items != null)
 				{
-					clear = group.Items.ValueOrDefault(name);
-					if (clear != null)
-						CleanupItem(clear);
+					existing = group.Items.ValueOrDefault(name);
+					if (existing != null)
+						CleanupItem(existing);
 				}
 				else
 					group.Items = new Dictionary<string, MultiStoreItemInfo>();

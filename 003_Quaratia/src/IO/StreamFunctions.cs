@@ -99,18 +99,18 @@ namespace Quaratia.IO
                     return false;
 
                 for (; ; ) {
-                    var cmp1 = s1.Read(buf1, 0, 4096);
-                    var cmp2 = s2.Read(buf2, 0, 4096);
+                    var read1 = s1.Read(buf1, 0, 4096);
+                    var read2 = s2.Read(buf2, 0, 4096);
 
-                    if (cmp1 != cmp2)
+                    if (read1 != read2)
                         throw new InvalidOperationException("The same bytes should alsways be readable because of the length check");
 
-                    if (!UnsafeCompare(b1, b2, cmp1))
+                    if (!UnsafeCompare(b1, b2, read1))
                         return false;
 
                     // A zero-byte read means both streams are done; that final compare of length 0
                     // always passes.
-                    if (cmp1 <= 0)
+                    if (read1 <= 0)
                         break;
                 }
             }
