@@ -280,11 +280,11 @@ namespace Quaratia.Linq {
         //Homemade orderby
         public static IOrderedEnumerable<T> OrderBy<T, TKey>(this IEnumerable<T> source, AxFunc<T, TKey> keyExpr) where TKey : IComparable {
             // The key type must implement non-generic IComparable.
-            return new OrderedEnumerable<T>(source, src => keyExpr((T)src), Ordering.Ascending);
+            return new OrderedEnumerable<T>(source, src => keyExpr(src), Ordering.Ascending);
         }
 
         public static IOrderedEnumerable<T> OrderByDescending<T, TKey>(this IEnumerable<T> source, AxFunc<T, TKey> keyExpr) where TKey : IComparable {
-            return new OrderedEnumerable<T>(source, src => keyExpr((T)src), Ordering.Descending);
+            return new OrderedEnumerable<T>(source, src => keyExpr(src), Ordering.Descending);
         }
                 
 

@@ -289,9 +289,9 @@ namespace Quaratia.MathLib
         {
             // A negative span, when end is before start, always counts as within the limit.
             TimeSpan timeSpan = end - start;
-            var inSeconds = timeSpan.TotalMilliseconds;
+            var inMilliseconds = timeSpan.TotalMilliseconds;
 
-            return inSeconds <= milliseconds;
+            return inMilliseconds <= milliseconds;
         }
 
         public static bool IsWithinSeconds(this DateTime start, double seconds)

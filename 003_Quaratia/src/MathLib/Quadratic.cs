@@ -36,8 +36,7 @@ public class Quadratic : Solver
         // A near-zero discriminant, within 1e-6, is treated as one double root.
         if (discriminant.DeltaEquals(0.0, 1e-6))
         {
-            var temp = -1.0 * _b / (2.0 * _a);
-            AddSolution(temp, 2);
+            AddSolution(-1.0 * _b / (2.0 * _a), 2);
             Solved = true;
             return;
         }

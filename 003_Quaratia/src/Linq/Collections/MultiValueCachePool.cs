@@ -45,13 +45,13 @@ public class MultiValueCachePool<TKey, TValue>(int size, AxAction<TKey, TValue> 
             if (_KeyToNodeValuePair.TryGetValue(key, out var nodeLs))
             {
                 // Equals is called on the stored value, so a stored null throws here.
-                var existingPair = nodeLs.Where(x => x.Value.Item2.Equals(val)).FirstOrDefault();
-                if (existingPair != null)
+                var existingNode = nodeLs.Where(x => x.Value.Item2.Equals(val)).FirstOrDefault();
+                if (existingNode != null)
                 {
                     // A value already stored is only moved to the most-recent end; it is not added
                     // twice and Count does not change.
-                    _LinkedList.Remove(existingPair);
-                    _LinkedList.AddLast(existingPair);
+                    _LinkedList.Remove(existingNode);
+                    _LinkedList.AddLast(existingNode);
                     return;
                 }
             }
