@@ -11,16 +11,16 @@ namespace Quaratia.Constants
         /// <summary>
         /// Internal use.
         /// </summary>
-        DETERMINED = int.MinValue,
+        DETERMINED = StylePropFunctions.DOA_NAME_DETERMINED,
 
         /// <summary>
         /// Internal use.
         /// </summary>
-        OVERRIDDEN = 1073741824,
+        OVERRIDDEN = StylePropFunctions.DOA_NAME_OVERRIDDEN,
 
         /// <summary>
         /// Internal use.
         /// </summary>
-        NAME = 268435455   // 2^28 - 1
+        NAME = StylePropFunctions.DOA_NAME_NAME
     }
 }

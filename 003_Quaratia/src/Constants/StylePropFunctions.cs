@@ -5,7 +5,7 @@ namespace Quaratia.Constants
     public static class StylePropFunctions
     {
         /// <summary>
-        /// The low 28 bits hold the PName and the top bits hold flags. For example, with SIZE = 2,
+        /// The low 28 bits hold the PName and the top bits hold flags. For example, with FONT_SIZE = 2,
         /// determined and overridden give 2 | 1&lt;&lt;31 | 1&lt;&lt;30. Bits 28 and 29 are unused.
         /// </summary>
         public const int DOA_NAME_NAME = (1 << 28) - 1;

@@ -44,7 +44,7 @@ namespace Quaratia.International
         /// <summary>
         /// A const, so it is not translated and stays identical in every language.
         /// </summary>
-        public const string PRD_AXSHARE_URL = $"app.protodesk.example";
+        public const string PRD_AXSHARE_URL = "app.protodesk.example";
 
         /// <summary>
         /// A plain marker value rather than a message, so it is deliberately kept out of
@@ -253,8 +253,8 @@ namespace Quaratia.International
         /// </summary>
         public static string GetFileLoadError(AxVersion fileVersion, bool beta = false)
         {
-            var i = fileVersion.DifferingDigit(AxConstants.CurrentFileVersion);
-            return Local.GetString("This file was created in Quaratia RP {0}. Your current version, {1}, cannot open files from version {0}.\r\n\r\nTo open this file please update to the latest version:\r\n{2}", fileVersion.ToString(i), AxConstants.CurrentFileVersion.ToString(i), beta ? Localizations.BETA_LINK : Localizations.UPDATE_LINK);
+            var digits = fileVersion.DifferingDigit(AxConstants.CurrentFileVersion);
+            return Local.GetString("This file was created in Quaratia RP {0}. Your current version, {1}, cannot open files from version {0}.\r\n\r\nTo open this file please update to the latest version:\r\n{2}", fileVersion.ToString(digits), AxConstants.CurrentFileVersion.ToString(digits), beta ? Localizations.BETA_LINK : Localizations.UPDATE_LINK);
         }
     }
 }

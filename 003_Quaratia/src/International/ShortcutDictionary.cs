@@ -55,11 +55,11 @@ namespace Quaratia.International
 						case '[':
 							if (!readMenuKeys)
 							{
-								key |= ReadKeyChar(reader);
+								key |= ReadKeyName(reader);
 							}
 							else
 							{
-								menuKey |= ReadKeyChar(reader);
+								menuKey |= ReadKeyName(reader);
 							}
 							break;
 						case '^':
@@ -166,7 +166,7 @@ namespace Quaratia.International
 			return rtn;
 		}
 
-		private static AxKeys ReadKeyChar(StreamReader reader)
+		private static AxKeys ReadKeyName(StreamReader reader)
 		{
 			var sb = new StringBuilder();
 
