@@ -68,9 +68,9 @@ namespace Quaratia
 
         public virtual void Dispose()
         {
-            foreach (var axDict in this.OfType<IDisposable>())
+            foreach (var item in this.OfType<IDisposable>())
             {
-                axDict.Dispose();
+                item.Dispose();
             }
             GC.SuppressFinalize(this);
         }

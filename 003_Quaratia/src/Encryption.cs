@@ -62,8 +62,7 @@ namespace Quaratia
             using (var crypto = new SHA512Managed())
             {
                 var hash = crypto.ComputeHash(Encoding.UTF8.GetBytes(salt + toHash));
-                var format = hash.Aggregate("", (current, b) => current + $"{b:x2}");
-                return format;
+                return hash.Aggregate("", (current, b) => current + $"{b:x2}");
             }
         }
     }

@@ -93,12 +93,10 @@ namespace Quaratia
 
             if (offset < 0)
             {
-                int val = (offset*-1);
-                timeZone = "-" + val.ToString().PadLeft(2, '0'); 
+                timeZone = "-" + (offset*-1).ToString().PadLeft(2, '0'); 
             }
 
-            string result = date.ToString("yyyy-MM-dd'T'HH:mm:ss.fff" + timeZone.PadRight(5, '0'));
-            return result;
+            return date.ToString("yyyy-MM-dd'T'HH:mm:ss.fff" + timeZone.PadRight(5, '0'));
         }
 
         private static string GetTimestamp()

@@ -66,8 +66,8 @@ namespace Quaratia.GarbageCollection
 
 		public static void FullGCBitmap(GCLevel level = GCLevel.Normal)
 		{
-			var creationsPerGC = LevelToCreations(level, out var gsBitmapSize);
-			if (BitmapCreations >= creationsPerGC || (BitmapSize > gsBitmapSize))
+			var creationsPerGC = LevelToCreations(level, out var maxBitmapSize);
+			if (BitmapCreations >= creationsPerGC || (BitmapSize > maxBitmapSize))
 			{
 				// A collection is forced only when the threshold was reached within 60 seconds of
 				// the last reset; slower build-up just resets the counters.
