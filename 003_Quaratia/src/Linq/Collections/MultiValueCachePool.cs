@@ -78,18 +78,18 @@ public class MultiValueCachePool<TKey, TValue>(int size, AxAction<TKey, TValue> 
 
     private void RemoveNode(LinkedListNode<(TKey, TValue)> node)
     {
-        (TKey item1, TValue item2) = node.Value;
-        List<LinkedListNode<(TKey, TValue)>> nodeList = _KeyToNodeValuePair.ValueOrDefault(item1);
+        (TKey key, TValue value) = node.Value;
+        List<LinkedListNode<(TKey, TValue)>> nodeList = _KeyToNodeValuePair.ValueOrDefault(key);
         // The last node of a key takes the whole list away so no empty lists stay in the map.
         if (nodeList.Count == 1)
-            _KeyToNodeValuePair.Remove(item1);
+            _KeyToNodeValuePair.Remove(key);
         else
             nodeList.Remove(node);
         _LinkedList.Remove(node);
 
         --Count;
 
-        OnItemReleased(new ObjectCachePoolItemEventArgs<TKey, TValue>(item1, item2));
+        OnItemReleased(new ObjectCachePoolItemEventArgs<TKey, TValue>(key, value));
     }
 
     public void Remove(TKey key)
@@ -121,8 +121,8 @@ public class MultiValueCachePool<TKey, TValue>(int size, AxAction<TKey, TValue> 
         lock (this)
         {
             // Every value is reported released, oldest first, before the lists are cleared.
-            foreach ((TKey item1, TValue item2) in _LinkedList)
-                OnItemReleased(new ObjectCachePoolItemEventArgs<TKey, TValue>(item1, item2));
+            foreach ((TKey key, TValue value) in _LinkedList)
+                OnItemReleased(new ObjectCachePoolItemEventArgs<TKey, TValue>(key, value));
             _LinkedList.Clear();
             _KeyToNodeValuePair.Clear();
             Count = 0;
